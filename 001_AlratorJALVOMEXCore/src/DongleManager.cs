@@ -6,7 +6,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 using Alrator.JALVOMEX.Core.Models;
 using Alrator.JALVOMEX.Core.Modbus;
 using Alrator.JALVOMEX.Core.Rf;
-using Alrator.JALVOMEX.Core.Rf.DllExterns;
+using static Alrator.JALVOMEX.Core.Rf.DllExterns;
 using Alrator.JALVOMEX.Core.Utils;
 
 namespace Alrator.JALVOMEX.Core

@@ -7,6 +7,7 @@ namespace Alrator.JALVOMEX.Core.Models
         /// </summary>
         W_COM = 0x00,
         W_100 = 0x01,
-        W_RU = 0x02
+        W_RU = 0x02,
+        Unknown = 0xFF
     }
 }

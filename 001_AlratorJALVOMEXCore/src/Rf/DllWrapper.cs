@@ -390,6 +390,51 @@ namespace Alrator.JALVOMEX.Core.Rf
             return RfStatus.RF_RESULT_OK;
         }
 
+        public unsafe RfStatus GenerateReport(int sensorsCount, out RfReport report)
+        {
+            // Each sensor has room for a line per value type (six in ValuesReport).
+            var lines = new RfReportData[sensorsCount * 6];
+            int result;
+            fixed (RfReportData* pReportData = lines)
+            {
+                Logger.LogRfCall(nameof(RfGenerateReport));
+                result = RfGenerateReport(pReportData);
+                Logger.LogRfResult(nameof(RfGenerateReport), result);
+            }
+
+            // A line whose address is 0 is unused; the others are grouped into one report a device.
+            report = new RfReport
+            {
+                Devices = lines
+                    .Where(line => line.RfAddress != 0)
+                    .GroupBy(line => line.RfAddress)
+                    .Select(device => new DeviceReport
+                    {
+                        Name = GetReportName(device.First()),
+                        RfAddress = device.Key,
+                        Values = device.Select(line => new ValuesReport
+                        {
+                            DeviceRegister = line.DeviceRegister,
+                            ValueType = line.ValueType,
+                            GwRegister = line.GwRegister
+                        }).ToList()
+                    }).ToList()
+            };
+
+            return (RfStatus)result;
+        }
+
+        private static string GetReportName(RfReportData line)
+        {
+            var name = new string(new[]
+            {
+                line.Name0, line.Name1, line.Name2, line.Name3, line.Name4, line.Name5, line.Name6, line.Name7,
+                line.Name8, line.Name9, line.Name10, line.Name11, line.Name12, line.Name13, line.Name14, line.Name15
+            });
+            var end = name.IndexOf('\0');
+            return end < 0 ? name : name.Substring(0, end);
+        }
+
         public RfStatus TryToCancelRequest()
         {
             // If nothing is waiting, the break function is never called.
