@@ -2,6 +2,12 @@ using System.Collections.Generic;
 
 namespace Alrator.JALVOMEX.Wizard.Lite.Pages
 {
+    public enum RunType
+    {
+        CreateNewProject,
+        WriteProject
+    }
+
     public class Wizard
     {
         /// <summary>

@@ -79,6 +79,11 @@ public class DeviceEditingData : CommonLayoutData
                     await deviceEditingPage.OnSave();
                     Navigator.GoBack();
                 }
+            },
+            new Button() {
+                Type = ButtonType.Secondary,
+                Label = "Reset",
+                OnClick = () => deviceEditingPage.OnReset()
             }
         };
     }

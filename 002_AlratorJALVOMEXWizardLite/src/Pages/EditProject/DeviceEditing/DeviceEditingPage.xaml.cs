@@ -58,7 +58,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
 
             // Only sensors get the blocking overlay while their values load; a gateway stays
             // editable straight away.
-            if (_device.Type != WirelessDeviceType.W_Com)
+            if (_device.Type != WirelessDeviceType.W_COM)
             {
                 Overlay.Visibility = Visibility.Visible;
             }
@@ -71,7 +71,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
         {
             Logger.LogAction("Save settings", _device.RfAddress.ToString());
 
-            if (_device.Type != WirelessDeviceType.W_Com)
+            if (_device.Type != WirelessDeviceType.W_COM)
             {
                 Overlay.Visibility = Visibility.Visible;
             }
@@ -100,10 +100,10 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
                 case WirelessDeviceType.W_100:
                     await WriteW100();
                     break;
-                case WirelessDeviceType.W_Ru:
+                case WirelessDeviceType.W_RU:
                     await WriteWRu();
                     break;
-                case WirelessDeviceType.W_Com:
+                case WirelessDeviceType.W_COM:
                     await WriteWCom();
                     break;
             }
@@ -120,7 +120,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
                 SetDefaultData(TemperatureCorrection.TextBox, W_100_Modbus.CorrectionTemperature);
                 SetDefaultData(HumidityCorrection.TextBox, W_100_Modbus.CorrectionRh);
             }
-            else if (_device.Type == WirelessDeviceType.W_Ru)
+            else if (_device.Type == WirelessDeviceType.W_RU)
             {
                 SetDefaultData(ScanPeriod.TextBox, W_RU_Modbus.MeasurePeriod);
                 SetDefaultData(TemperatureCorrection.TextBox, W_RU_Modbus.CorrectionTemperature);
@@ -140,11 +140,11 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
                     ? new Uri("pack://application:,,,/Wizard.Lite;component/Assets/Settings/w_100_19_real.jpg")
                     : new Uri("pack://application:,,,/Wizard.Lite;component/Assets/Settings/w_100_09_real.jpg");
             }
-            else if(type == WirelessDeviceType.W_Com)
+            else if(type == WirelessDeviceType.W_COM)
             {
                 return new Uri("pack://application:,,,/Wizard.Lite;component/Assets/Settings/w_com_real.jpg");
             }
-            else if(type == WirelessDeviceType.W_Ru)
+            else if(type == WirelessDeviceType.W_RU)
             {
                 return new Uri("pack://application:,,,/Wizard.Lite;component/Assets/Settings/w_ru_real.jpg");
             }
@@ -163,7 +163,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
             // once the ModbusId has been read.
             PreviewImage.Source = new BitmapImage(GetPreviewUri(_device.Type));
 
-            if (_device.Type == WirelessDeviceType.W_Com)
+            if (_device.Type == WirelessDeviceType.W_COM)
             {
                 CurrentTemperaturePanel.Visibility = Visibility.Collapsed;
                 CurrentHumidityPanel.Visibility = Visibility.Collapsed;
@@ -220,11 +220,11 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
                     {
                         success = await LoadW100(_device.RfAddress);
                     }
-                    else if (_device.Type == WirelessDeviceType.W_Com)
+                    else if (_device.Type == WirelessDeviceType.W_COM)
                     {
                         success = await LoadWCom(_device.RfAddress);
                     }
-                    else if (_device.Type == WirelessDeviceType.W_Ru)
+                    else if (_device.Type == WirelessDeviceType.W_RU)
                     {
                         success = await LoadWRu(_device.RfAddress);
                     }
@@ -289,7 +289,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
                 case WirelessDeviceType.W_100: 
                     data = GetW100Data();
                     break;
-                case WirelessDeviceType.W_Ru:
+                case WirelessDeviceType.W_RU:
                     data = GetWRuData();
                     break;
                 default:
@@ -317,7 +317,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
                     && IsValid(TemperatureCorrection.TextBox, W_100_Modbus.CorrectionTemperature)
                     && IsValid(HumidityCorrection.TextBox, W_100_Modbus.CorrectionRh);
             }
-            else if (_device.Type == WirelessDeviceType.W_Ru)
+            else if (_device.Type == WirelessDeviceType.W_RU)
             {
                 isValid = IsValid(NameTextBox, W_RU_Modbus.Name)
                     && IsValid(ScanPeriod.TextBox, W_RU_Modbus.MeasurePeriod)
@@ -325,7 +325,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
                     && IsValid(HumidityCorrection.TextBox, W_RU_Modbus.CorrectionRh)
                     && IsValid(Co2Correction.TextBox, W_RU_Modbus.CorrectionCo2);
             }
-            else if (_device.Type == WirelessDeviceType.W_Com)
+            else if (_device.Type == WirelessDeviceType.W_COM)
             {
                 // A gateway validates only its name, and it checks it against the W_RU name
                 // register.

@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using Alrator.JALVOMEX.Core;
 using Alrator.JALVOMEX.Core.Modbus;
+using Alrator.JALVOMEX.Core.Models;
 using Alrator.JALVOMEX.Core.Utils;
 using Alrator.JALVOMEX.Wizard.Lite.Controls;
 using System;
@@ -48,7 +49,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.ProjectEditing
             {
                 Selectable = true,
                 OnClick = () => OnDeviceClick(device),
-                OnDeleteClick = device.Type == Core.Models.WirelessDeviceType.Base ? null : () =>
+                OnDeleteClick = device.Type == Core.Models.WirelessDeviceType.W_COM ? null : () =>
                  {
                      Logger.LogAction("Delete device", device.RfAddress.ToString());
                      DeleteDeviceFromProject(device);

@@ -13,7 +13,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.ProjectReport
             InitializeComponent();
         }
 
-        private void RevealReportFile()
+        private void RevealReportFile(object sender, RoutedEventArgs e)
         {
             // The path is quoted so spaces in it stay part of the one /select argument.
             Process.Start("explorer.exe", String.Format("/select,\"{0}\"", RfProjectManager.ReportFile));

@@ -34,8 +34,6 @@ public partial class BaseSetupPage
         RfProjectManager.Project.Name = ProjectNameTextBox.Text;
         RfProjectManager.Project.Password = CommunicationPasswordTextBox.Text;
 
-        // Radio5 counts as a valid choice in IsReady but sets no value here, so the frequency
-        // stays whatever it was before.
         if (IsSelected(Radio1))
         {
             RfProjectManager.Project.Frequency = 0;
@@ -51,6 +49,10 @@ public partial class BaseSetupPage
         else if (IsSelected(Radio4))
         {
             RfProjectManager.Project.Frequency = 3;
+        }
+        else if (IsSelected(Radio5))
+        {
+            RfProjectManager.Project.Frequency = 4;
         }
     }
 

@@ -1,12 +1,9 @@
 using Alrator.JALVOMEX.Core;
 using Alrator.JALVOMEX.Core.Models;
-using Alrator.JALVOMEX.Wizard.Lite.Base;
 using Alrator.JALVOMEX.Wizard.Lite.Controls;
-using Alrator.JALVOMEX.Wizard.Lite.Services;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 
 namespace Alrator.JALVOMEX.Wizard.Lite.Pages.NewProject.DeviceOverview
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Alrator.JALVOMEX.Core;
-using Alrator.JALVOMEX.Core.Extensions;
 using Alrator.JALVOMEX.Core.Models;
 using Alrator.JALVOMEX.Core.Utils;
 using Alrator.JALVOMEX.Wizard.Lite.Controls;

@@ -28,8 +28,8 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.NewProject.ProjectCreationReport
             DongleManager dongleManager = DongleManager.GetInstance();
 
             // Casts with as, so data that is not an IList of IWirelessDevice gives null and Where
-            // throws. Devices typed NONE are left out of the report.
-            var activeDevices = (data as IList<IWirelessDevice>).Where(d => d.Type != RfDeviceTypes.NONE).ToList();
+            // throws. Devices of the Unknown type are left out of the report.
+            var activeDevices = (data as IList<IWirelessDevice>).Where(d => d.Type != WirelessDeviceType.Unknown).ToList();
 
             DongleResponse<bool> response = dongleManager.GenerateReport(activeDevices, out RfReport report);
 

@@ -11,19 +11,19 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.NewProject.ProjectCreationReport
             InitializeComponent();
         }
 
-        private void RevealProjectFile()
+        private void RevealProjectFile(object sender, RoutedEventArgs e)
         {
             // "/select," opens the containing folder with the file highlighted. The quotes keep a
             // path with spaces as one argument.
             Process.Start("explorer.exe", $"/select,\"{Core.RfProjectManager.ProjectFile}\"");
         }
 
-        private void RevealReportFile()
+        private void RevealReportFile(object sender, RoutedEventArgs e)
         {
             Process.Start("explorer.exe", $"/select,\"{Core.RfProjectManager.ReportFile}\"");
         }
 
-        private void GoToSettingsSensors()
+        private void GoToSettingsSensors(object sender, RoutedEventArgs e)
         {
             Navigator.RemoveHistory(Page.Signpost);
             Navigator.GoTo(Page.ProjectEditing, Core.RfProjectManager.Project);

@@ -1,0 +1,8 @@
+namespace Alrator.JALVOMEX.Wizard.Lite.Layouts
+{
+    public enum LayoutType
+    {
+        Common,
+        Empty
+    }
+}
