@@ -2,7 +2,6 @@ using Alrator.JALVOMEX.Core;
 using Alrator.JALVOMEX.Core.Models;
 using Alrator.JALVOMEX.Wizard.Lite.Layouts;
 using System;
-using System.Collections.Generic;
 
 namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
 {
@@ -27,30 +26,10 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
         {
             var beforeWriting = data is true;
 
-            ActionButtons = beforeWriting
-                ? new List<Button>
-                {
-                    new()
-                    {
-                        Type = ButtonType.Primary,
-                        Label = "Project Creation",
-                        OnClick = () => Navigator.GoTo(Page.ProjectCreationEdit),
-                    }
-                }
-                : new List<Button>
-                {
-                    new()
-                    {
-                        Type = ButtonType.Secondary,
-                        Label = "Skip writing",
-                        OnClick = () => (Content as DeviceSetupPage).SkipWriting(),
-                    }
-                };
+            ActionButtons = (Content as DeviceSetupPage).Load(beforeWriting, "Project Creation", Page.ProjectCreationEdit);
 
             // The layout was drawn before this call, so it is drawn again with the new buttons.
             _onUpdateData(this);
-
-            (Content as DeviceSetupPage).Load(beforeWriting);
         }
     }
 
@@ -85,29 +64,9 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
             // between Project Creation (62) and the report (100) after it.
             Progress = beforeWriting ? 13u : 81u;
 
-            ActionButtons = beforeWriting
-                ? new List<Button>
-                {
-                    new()
-                    {
-                        Type = ButtonType.Primary,
-                        Label = "Gateway Selection",
-                        OnClick = () => Navigator.GoTo(Page.GatewaySelection),
-                    }
-                }
-                : new List<Button>
-                {
-                    new()
-                    {
-                        Type = ButtonType.Secondary,
-                        Label = "Skip writing",
-                        OnClick = () => (Content as DeviceSetupPage).SkipWriting(),
-                    }
-                };
+            ActionButtons = (Content as DeviceSetupPage).Load(beforeWriting, "Gateway Selection", Page.GatewaySelection);
 
             _onUpdateData(this);
-
-            (Content as DeviceSetupPage).Load(beforeWriting);
         }
     }
 }

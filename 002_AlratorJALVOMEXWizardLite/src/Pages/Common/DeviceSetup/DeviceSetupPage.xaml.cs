@@ -1,12 +1,14 @@
 using Alrator.JALVOMEX.Core;
 using Alrator.JALVOMEX.Core.Models;
 using Alrator.JALVOMEX.Wizard.Lite.Controls;
+using Alrator.JALVOMEX.Wizard.Lite.Layouts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using Button = Alrator.JALVOMEX.Wizard.Lite.Layouts.Button;
 
 namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
 {
@@ -40,10 +42,11 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
         #region Methods
 
         /// <summary>
-        /// Before the project is written the page only asks for the devices; after it, the page
-        /// writes the project into the sensors and calls onDone once all of them are written.
+        /// Before the project is written the page only asks for the devices, and its button goes on
+        /// to nextPage; after it, the page writes the project into the sensors and calls onDone once
+        /// all of them are written, and its button skips the writing.
         /// </summary>
-        public void Load(bool beforeWriting)
+        public IList<Button> Load(bool beforeWriting, string nextLabel, Page nextPage)
         {
             _timer.Stop();
 
@@ -55,7 +58,15 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
             WritingTextBlock.Visibility = beforeWriting ? Visibility.Collapsed : Visibility.Visible;
 
             if (beforeWriting)
-                return;
+                return new List<Button>
+                {
+                    new()
+                    {
+                        Type = ButtonType.Primary,
+                        Label = nextLabel,
+                        OnClick = () => Navigator.GoTo(nextPage),
+                    }
+                };
 
             foreach (var device in RfProjectManager.Project.Devices.ToWirelessDevices())
             {
@@ -69,16 +80,22 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
                 }
             }
 
-            var response = DongleManager.GetInstance().WriteProjectToAllDevices();
-
             // On failure nothing is polled, and the page waits for Skip writing.
-            if (!response.Success)
-                return;
+            if (DongleManager.GetInstance().WriteProjectToAllDevices().Success)
+                _timer.Start();
 
-            _timer.Start();
+            return new List<Button>
+            {
+                new()
+                {
+                    Type = ButtonType.Secondary,
+                    Label = "Skip writing",
+                    OnClick = SkipWriting,
+                }
+            };
         }
 
-        public void SkipWriting()
+        private void SkipWriting()
         {
             _timer.Stop();
 
