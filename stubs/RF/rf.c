@@ -185,9 +185,19 @@ static void SetUpDevices(void)
     devicesReady = 1;
 }
 
-static int CheckRange(int32_t start, int32_t count, const uint16_t *registers)
+/* Finds the device for a register call: missing when rfAddr is not in range, else the range check. */
+static int32_t FindRegisters(Device **device, uint32_t rfAddr, int32_t start, int32_t count, const uint16_t *registers, int32_t missing)
 {
-    return registers != NULL && start >= 0 && count > 0 && start + count <= REG_COUNT;
+    *device = FindDevice(rfAddr);
+    if (*device == NULL)
+    {
+        return missing;
+    }
+    if (registers == NULL || start < 0 || count <= 0 || start + count > REG_COUNT)
+    {
+        return RF_RESULT_INVALID_PARAMETER;
+    }
+    return RF_RESULT_OK;
 }
 
 static void Put32(uint8_t *p, uint32_t value)
@@ -383,56 +393,49 @@ int32_t RfBreakWaitForResponse(void)
 int32_t RfModbusRegisterRead(uint32_t rfAddr, int32_t modbusStartAddr, int32_t modbusRegisterCnt, uint16_t *modbusRegisters, uint32_t timeout)
 {
     (void)timeout;
-    Device *device = FindDevice(rfAddr);
-    if (device == NULL)
+    Device *device;
+    int32_t status = FindRegisters(&device, rfAddr, modbusStartAddr, modbusRegisterCnt, modbusRegisters, RF_RESULT_TIMEOUT);
+    if (status == RF_RESULT_OK)
     {
-        return RF_RESULT_TIMEOUT;
+        memcpy(modbusRegisters, device->registers + modbusStartAddr, (size_t)modbusRegisterCnt * 2);
     }
-    if (!CheckRange(modbusStartAddr, modbusRegisterCnt, modbusRegisters))
-    {
-        return RF_RESULT_INVALID_PARAMETER;
-    }
-    memcpy(modbusRegisters, device->registers + modbusStartAddr, (size_t)modbusRegisterCnt * 2);
-    return RF_RESULT_OK;
+    return status;
 }
 
 int32_t RfModbusRegisterWrite(uint32_t rfAddr, int32_t modbusStartAddr, int32_t modbusRegisterCnt, uint16_t *modbusRegisters, uint32_t timeout)
 {
     (void)timeout;
-    Device *device = FindDevice(rfAddr);
-    if (device == NULL)
+    Device *device;
+    int32_t status = FindRegisters(&device, rfAddr, modbusStartAddr, modbusRegisterCnt, modbusRegisters, RF_RESULT_TIMEOUT);
+    if (status == RF_RESULT_OK)
     {
-        return RF_RESULT_TIMEOUT;
+        memcpy(device->registers + modbusStartAddr, modbusRegisters, (size_t)modbusRegisterCnt * 2);
     }
-    if (!CheckRange(modbusStartAddr, modbusRegisterCnt, modbusRegisters))
-    {
-        return RF_RESULT_INVALID_PARAMETER;
-    }
-    memcpy(device->registers + modbusStartAddr, modbusRegisters, (size_t)modbusRegisterCnt * 2);
-    return RF_RESULT_OK;
+    return status;
 }
 
+/* The local cache involves no radio, so an address not in range is an invalid parameter. */
 int32_t RfModbusRegisterLocalCacheRead(uint32_t rfAddr, int32_t modbusStartAddr, int32_t modbusRegisterCnt, uint16_t *modbusRegisters)
 {
-    Device *device = FindDevice(rfAddr);
-    if (device == NULL || !CheckRange(modbusStartAddr, modbusRegisterCnt, modbusRegisters))
+    Device *device;
+    int32_t status = FindRegisters(&device, rfAddr, modbusStartAddr, modbusRegisterCnt, modbusRegisters, RF_RESULT_INVALID_PARAMETER);
+    if (status == RF_RESULT_OK)
     {
-        return RF_RESULT_INVALID_PARAMETER;
+        memcpy(modbusRegisters, device->cache + modbusStartAddr, (size_t)modbusRegisterCnt * 2);
     }
-    memcpy(modbusRegisters, device->cache + modbusStartAddr, (size_t)modbusRegisterCnt * 2);
-    return RF_RESULT_OK;
+    return status;
 }
 
 int32_t RfModbusRegisterLocalCacheWrite(uint32_t rfAddr, int32_t modbusStartAddr, int32_t modbusRegisterCnt, uint16_t *modbusRegisters)
 {
-    Device *device = FindDevice(rfAddr);
-    if (device == NULL || !CheckRange(modbusStartAddr, modbusRegisterCnt, modbusRegisters))
+    Device *device;
+    int32_t status = FindRegisters(&device, rfAddr, modbusStartAddr, modbusRegisterCnt, modbusRegisters, RF_RESULT_INVALID_PARAMETER);
+    if (status == RF_RESULT_OK)
     {
-        return RF_RESULT_INVALID_PARAMETER;
+        memcpy(device->cache + modbusStartAddr, modbusRegisters, (size_t)modbusRegisterCnt * 2);
+        memset(device->cacheWritten + modbusStartAddr, 1, (size_t)modbusRegisterCnt);
     }
-    memcpy(device->cache + modbusStartAddr, modbusRegisters, (size_t)modbusRegisterCnt * 2);
-    memset(device->cacheWritten + modbusStartAddr, 1, (size_t)modbusRegisterCnt);
-    return RF_RESULT_OK;
+    return status;
 }
 
 /* Copies the registers written into the device's cache since the last copy into the device. */
