@@ -1,6 +1,7 @@
 // Stand-in for the Hid.Net package (namespaces Hid.Net and Hid.Net.Windows): only the members the
 // core calls. No HID stack is used: the factory lists one dongle per filter while the dongle is
-// plugged in, and the dongle answers each report with the report it got.
+// plugged in, always answering asynchronously, and the dongle answers each report with the report
+// it got.
 
 using Device.Net;
 using Microsoft.Extensions.Logging;
@@ -44,12 +45,16 @@ namespace Hid.Net
             _filter = filter;
         }
 
-        public Task<IEnumerable<ConnectedDeviceDefinition>> GetConnectedDeviceDefinitionsAsync(CancellationToken cancellationToken = default)
+        /// <summary>
+        /// Answers always later, never on the caller's stack: like the real enumeration, the
+        /// listing yields first, and on the UI thread its answer comes back through the dispatcher.
+        /// </summary>
+        public async Task<IEnumerable<ConnectedDeviceDefinition>> GetConnectedDeviceDefinitionsAsync(CancellationToken cancellationToken = default)
         {
-            IEnumerable<ConnectedDeviceDefinition> result = IsDongleUnplugged
+            await Task.Yield();
+            return IsDongleUnplugged
                 ? Array.Empty<ConnectedDeviceDefinition>()
                 : new[] { new ConnectedDeviceDefinition($"hid#vid_{_filter.VendorId:x4}&pid_{_filter.ProductId:x4}", _filter.VendorId, _filter.ProductId) };
-            return Task.FromResult(result);
         }
 
         public async Task<IDevice> GetDeviceAsync(ConnectedDeviceDefinition connectedDeviceDefinition, CancellationToken cancellationToken = default)

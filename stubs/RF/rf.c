@@ -2,8 +2,8 @@
  * Stand-in for RF.dll, the dongle maker's native library that drives the USB radio dongle and
  * through it the gateways and sensors. The dongle and its devices are not on these machines, so
  * this plain stand-in holds a dongle and a fixed set of devices in range, each with its Modbus
- * registers, and keeps the project as the library would. It exports only the functions the core's
- * DllWrapper calls, with the signatures of DllExterns.
+ * registers and in the scan list from RfInit on, and keeps the project as the library would. It
+ * exports only the functions the core's DllWrapper calls, with the signatures of DllExterns.
  */
 
 #define _POSIX_C_SOURCE 199309L /* nanosleep */
@@ -213,13 +213,16 @@ static uint32_t Get32(const uint8_t *p)
     return (uint32_t)p[0] | (uint32_t)p[1] << 8 | (uint32_t)p[2] << 16 | (uint32_t)p[3] << 24;
 }
 
+int32_t RfScan(void);
+
 void RfInit(void)
 {
     if (!devicesReady)
     {
         SetUpDevices();
     }
-    scanCount = 0;
+    /* The dongle hears the devices in range from the start. */
+    RfScan();
 }
 
 void RfGetDllInfo(uint16_t *pVersion, uint16_t *pStatus)
