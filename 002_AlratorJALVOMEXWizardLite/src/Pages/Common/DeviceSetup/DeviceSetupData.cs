@@ -2,6 +2,7 @@ using Alrator.JALVOMEX.Core;
 using Alrator.JALVOMEX.Core.Models;
 using Alrator.JALVOMEX.Wizard.Lite.Layouts;
 using System;
+using System.Collections.Generic;
 
 namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
 {
@@ -9,14 +10,40 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
     {
         private readonly Action<DeviceSetupData_Edit> _onUpdateData;
 
+        private readonly IList<Button> _beforeWritingButtons;
+
+        private readonly IList<Button> _afterWritingButtons;
+
         public DeviceSetupData_Edit(Action<DeviceSetupData_Edit> onUpdateData)
         {
             _onUpdateData = onUpdateData;
 
+            // After the sensors are written the wizard returns to the project's overview.
+            var displayedPage = new DeviceSetupPage(() => Navigator.GoBack(Page.ProjectEditing));
+
             Title = "Device Setup";
 
-            // After the sensors are written the wizard returns to the project's overview.
-            Content = new DeviceSetupPage(() => Navigator.GoBack(Page.ProjectEditing));
+            Content = displayedPage;
+
+            _beforeWritingButtons = new List<Button>
+            {
+                new()
+                {
+                    Type = ButtonType.Primary,
+                    Label = "Project Creation",
+                    OnClick = () => Navigator.GoTo(Page.ProjectCreationEdit),
+                }
+            };
+
+            _afterWritingButtons = new List<Button>
+            {
+                new()
+                {
+                    Type = ButtonType.Secondary,
+                    Label = "Skip writing",
+                    OnClick = displayedPage.SkipWriting,
+                }
+            };
         }
 
         /// <summary>
@@ -26,7 +53,9 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
         {
             var beforeWriting = data is true;
 
-            ActionButtons = (Content as DeviceSetupPage).Load(beforeWriting, "Project Creation", Page.ProjectCreationEdit);
+            (Content as DeviceSetupPage).Load(beforeWriting);
+
+            ActionButtons = beforeWriting ? _beforeWritingButtons : _afterWritingButtons;
 
             // The layout was drawn before this call, so it is drawn again with the new buttons.
             _onUpdateData(this);
@@ -37,14 +66,40 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
     {
         private readonly Action<DeviceSetupData_New> _onUpdateData;
 
+        private readonly IList<Button> _beforeWritingButtons;
+
+        private readonly IList<Button> _afterWritingButtons;
+
         public DeviceSetupData_New(Action<DeviceSetupData_New> onUpdateData)
         {
             _onUpdateData = onUpdateData;
 
+            var displayedPage = new DeviceSetupPage(() => Navigator.GoTo(Page.ProjectCreationReport,
+                RfProjectManager.Project.Devices.ToWirelessDevices()));
+
             Title = "Device Setup";
 
-            Content = new DeviceSetupPage(() => Navigator.GoTo(Page.ProjectCreationReport,
-                RfProjectManager.Project.Devices.ToWirelessDevices()));
+            Content = displayedPage;
+
+            _beforeWritingButtons = new List<Button>
+            {
+                new()
+                {
+                    Type = ButtonType.Primary,
+                    Label = "Gateway Selection",
+                    OnClick = () => Navigator.GoTo(Page.GatewaySelection),
+                }
+            };
+
+            _afterWritingButtons = new List<Button>
+            {
+                new()
+                {
+                    Type = ButtonType.Secondary,
+                    Label = "Skip writing",
+                    OnClick = displayedPage.SkipWriting,
+                }
+            };
 
             OnGoBack = new CustomGoBack
             {
@@ -64,7 +119,9 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
             // between Project Creation (62) and the report (100) after it.
             Progress = beforeWriting ? 13u : 81u;
 
-            ActionButtons = (Content as DeviceSetupPage).Load(beforeWriting, "Gateway Selection", Page.GatewaySelection);
+            (Content as DeviceSetupPage).Load(beforeWriting);
+
+            ActionButtons = beforeWriting ? _beforeWritingButtons : _afterWritingButtons;
 
             _onUpdateData(this);
         }

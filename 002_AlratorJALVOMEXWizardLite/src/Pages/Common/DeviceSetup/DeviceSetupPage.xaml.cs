@@ -1,14 +1,12 @@
 using Alrator.JALVOMEX.Core;
 using Alrator.JALVOMEX.Core.Models;
 using Alrator.JALVOMEX.Wizard.Lite.Controls;
-using Alrator.JALVOMEX.Wizard.Lite.Layouts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Button = Alrator.JALVOMEX.Wizard.Lite.Layouts.Button;
 
 namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
 {
@@ -35,6 +33,13 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
             _timer = new DispatcherTimer();
             _timer.Tick += GetWritingStatus;
             _timer.Interval = new TimeSpan(0, 0, 0, 1);
+
+            // A page that has left the screen polls no more, so it neither redraws nor moves on.
+            IsVisibleChanged += (sender, e) =>
+            {
+                if (!IsVisible)
+                    _timer.Stop();
+            };
         }
 
         #endregion
@@ -42,11 +47,10 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
         #region Methods
 
         /// <summary>
-        /// Before the project is written the page only asks for the devices, and its button goes on
-        /// to nextPage; after it, the page writes the project into the sensors and calls onDone once
-        /// all of them are written, and its button skips the writing.
+        /// Before the project is written the page only asks for the devices; after it, the page
+        /// writes the project into the sensors and calls onDone once all of them are written.
         /// </summary>
-        public IList<Button> Load(bool beforeWriting, string nextLabel, Page nextPage)
+        public void Load(bool beforeWriting)
         {
             _timer.Stop();
 
@@ -58,15 +62,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
             WritingTextBlock.Visibility = beforeWriting ? Visibility.Collapsed : Visibility.Visible;
 
             if (beforeWriting)
-                return new List<Button>
-                {
-                    new()
-                    {
-                        Type = ButtonType.Primary,
-                        Label = nextLabel,
-                        OnClick = () => Navigator.GoTo(nextPage),
-                    }
-                };
+                return;
 
             foreach (var device in RfProjectManager.Project.Devices.ToWirelessDevices())
             {
@@ -83,19 +79,9 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.DeviceSetup
             // On failure nothing is polled, and the page waits for Skip writing.
             if (DongleManager.GetInstance().WriteProjectToAllDevices().Success)
                 _timer.Start();
-
-            return new List<Button>
-            {
-                new()
-                {
-                    Type = ButtonType.Secondary,
-                    Label = "Skip writing",
-                    OnClick = SkipWriting,
-                }
-            };
         }
 
-        private void SkipWriting()
+        public void SkipWriting()
         {
             _timer.Stop();
 

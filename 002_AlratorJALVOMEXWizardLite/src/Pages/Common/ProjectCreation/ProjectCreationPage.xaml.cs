@@ -38,6 +38,17 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.ProjectCreation
             _timer = new DispatcherTimer();
             _timer.Tick += GetProgress;
             _timer.Interval = new TimeSpan(0, 0, 0, 0, 500);
+
+            // A page that has left the screen stops waiting, so it neither redraws nor moves on.
+            IsVisibleChanged += (sender, e) =>
+            {
+                if (!IsVisible)
+                {
+                    _timer.Stop();
+
+                    _isWaiting = false;
+                }
+            };
         }
 
         #endregion
@@ -76,7 +87,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.ProjectCreation
             // thread again.
             await Task.Run(() => dongle.WriteToGateway());
 
-            // A skipped creation has already called onDone.
+            // A skipped or left creation has already stopped waiting.
             if (_isWaiting)
                 StopWaiting();
         }

@@ -306,6 +306,14 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
             TextBox_TextChanged();
         }
 
+        /// <summary>
+        /// The text changes of the four value boxes bubble up to their panel.
+        /// </summary>
+        private void SensorValues_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            TextBox_TextChanged();
+        }
+
         private void TextBox_TextChanged()
         {
             var isValid = true; 
@@ -332,8 +340,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
                 isValid = IsValid(NameTextBox, W_RU_Modbus.Name);
             }
 
-            // Reports whether the form can be saved. Only name edits call this method, so edits to
-            // the other fields trigger no validation from this page.
+            // Reports whether the form can be saved.
             _onSaveReady(isValid);
         }
 
@@ -413,6 +420,8 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
                 HumidityValue.Text = registerValues[W_100_Modbus.ActualRh].StringData;
                 HumidityCorrection.TextBox.Text = registerValues[W_100_Modbus.CorrectionRh].StringData;
                 ScanPeriod.TextBox.Text = registerValues[W_100_Modbus.MeasurePeriod].StringData;
+                // Values read equal to those shown raise no text change, so the check runs here too.
+                TextBox_TextChanged();
 
                 // The battery level is passed as its converted numeric value together with its
                 // display string.
@@ -550,6 +559,8 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
                 Co2Value.Text = registerValues[W_RU_Modbus.ActualCo2].StringData;
                 Co2Correction.TextBox.Text = registerValues[W_RU_Modbus.CorrectionCo2].StringData;
                 ScanPeriod.TextBox.Text = registerValues[W_RU_Modbus.MeasurePeriod].StringData;
+                // Values read equal to those shown raise no text change, so the check runs here too.
+                TextBox_TextChanged();
 
                 _onSetBattery((int)registerValues[W_RU_Modbus.BatState].ConvertedData, registerValues[W_RU_Modbus.BatState].StringData);
             });
