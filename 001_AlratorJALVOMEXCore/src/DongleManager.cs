@@ -257,7 +257,7 @@ namespace Alrator.JALVOMEX.Core
         {
             if (registers == null || registers.Length == 0)
             {
-                return null;
+                return Task.FromResult(new DongleResponse<Dictionary<ModbusRegister, ModbusRegisterData>>());
             }
 
             // The cache entry is created before the background read, so the task can index it
@@ -377,11 +377,11 @@ namespace Alrator.JALVOMEX.Core
                 return new DongleResponse<bool>();
             }
 
-            // A device is marked complete when its address is not in the list of incomplete
-            // devices returned by the dongle.
+            // A device is marked complete when the dongle answered OK and its address is not in
+            // the list of incomplete devices it returned.
             sensors = devices.ToDictionary(
                 deviceAddress => deviceAddress,
-                deviceAddress => !incompleteDevices.Any(d => d == deviceAddress));
+                deviceAddress => writingIntoSensorsResponse.Data == RfStatus.RF_RESULT_OK && !incompleteDevices.Any(d => d == deviceAddress));
             return new DongleResponse<bool>()
             {
                 Data = writingIntoSensorsResponse.Data == RfStatus.RF_RESULT_OK,
@@ -471,12 +471,11 @@ namespace Alrator.JALVOMEX.Core
             {
                 result.Add(register.Address, register);
                 
-                // A register that lowers the start skips the end check, so its own span never
-                // extends the end address.
+                // A register that lowers the start still goes through the end check, so its own
+                // span extends the end address too.
                 if (register.Address < modbusStartRegister)
                 {
                     modbusStartRegister = register.Address;
-                    continue;
                 }
                 // A register with no count contributes 0 here, so it only moves the end when its
                 // address alone exceeds it; a count of 3 at address 20 sets the end to 22.
@@ -537,8 +536,6 @@ namespace Alrator.JALVOMEX.Core
                 {
                     resultStr += ((char)data[i].GetLsb()).ToString();
                     resultStr += ((char)data[i].GetMsb()).ToString();
-                    // The inner loop advances i and currentRegister itself, and the outer loop
-                    // then advances them once more.
                     i++;
                     currentRegister++;
                 }
@@ -547,7 +544,9 @@ namespace Alrator.JALVOMEX.Core
                 {
                     StringData = resultStr.Replace("\0", "")
                 }); 
-                currentRegister++;
+                // The inner loop has already moved i and currentRegister past the block, so i steps
+                // back one for the outer loop's i++ to land on the word right after it.
+                i--;
             }
             
             return result;

@@ -5,7 +5,7 @@ namespace Alrator.JALVOMEX.Core;
 
 /// <summary>
 /// Sends one command to a dongle and returns its raw reply bytes, creating and initializing the
-/// device on every call.
+/// device on every call and releasing it after the reply.
 /// </summary>
 public class IO
 {
@@ -18,7 +18,7 @@ public class IO
 
     public async Task<byte[]> WriteAndReadData(ConnectedDeviceDefinition definition, ICommand command)
     {
-        var device = await GetDevice(definition).ConfigureAwait(false);
+        using var device = await GetDevice(definition).ConfigureAwait(false);
         var result = await device.WriteAndReadAsync(command.GetData()).ConfigureAwait(false);
         return result.Data;
     }

@@ -65,13 +65,14 @@ namespace Alrator.JALVOMEX.Core
         /// <returns>True if the loaded project has a name and a password.</returns>
         public static bool LoadProject(string projectFile)
         {
-            // A missing or unreadable file throws here, outside the try, and reaches the caller.
-            var projectData = File.ReadAllText(projectFile);
             try
             {
+                // A missing or unreadable file counts as a failed load.
+                var projectData = File.ReadAllText(projectFile);
                 // Project is replaced before the legacy file is read, so a failure there returns
-                // false but leaves the new project in memory.
-                Project = JsonConvert.DeserializeObject<RfProject>(projectData);
+                // false but leaves the new project in memory; empty or "null" content gives an empty
+                // project, never null.
+                Project = JsonConvert.DeserializeObject<RfProject>(projectData) ?? new RfProject();
                 // The legacy file path comes from the newly loaded project's name, not from
                 // projectFile.
                 LegacyProject = File.ReadAllBytes(LegacyProjectFile);

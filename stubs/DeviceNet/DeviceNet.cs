@@ -40,7 +40,7 @@ namespace Device.Net
         }
     }
 
-    public interface IDevice
+    public interface IDevice : IDisposable
     {
         Task InitializeAsync(CancellationToken cancellationToken = default);
         Task<TransferResult> WriteAndReadAsync(byte[] writeBuffer, CancellationToken cancellationToken = default);

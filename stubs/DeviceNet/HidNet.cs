@@ -9,10 +9,20 @@ using Microsoft.Extensions.Logging;
 namespace Hid.Net
 {
     /// <summary>
-    /// The dongle as a HID device: each report written is read back as it was sent.
+    /// The dongle as a HID device: each report written is read back as it was sent. Initializing
+    /// opens a handle to it, disposing closes that handle.
     /// </summary>
     public class HidDevice : IDevice
     {
+        private static int _openHandles;
+
+        private bool _isOpen;
+
+        /// <summary>
+        /// The handles to the dongle opened and not yet closed.
+        /// </summary>
+        public static int OpenHandles => _openHandles;
+
         public ConnectedDeviceDefinition Definition { get; }
 
         public HidDevice(ConnectedDeviceDefinition definition)
@@ -22,7 +32,21 @@ namespace Hid.Net
 
         public Task InitializeAsync(CancellationToken cancellationToken = default)
         {
+            if (!_isOpen)
+            {
+                _isOpen = true;
+                Interlocked.Increment(ref _openHandles);
+            }
             return Task.CompletedTask;
+        }
+
+        public void Dispose()
+        {
+            if (_isOpen)
+            {
+                _isOpen = false;
+                Interlocked.Decrement(ref _openHandles);
+            }
         }
 
         public Task<TransferResult> WriteAndReadAsync(byte[] writeBuffer, CancellationToken cancellationToken = default)

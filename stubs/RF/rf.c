@@ -115,6 +115,8 @@ static int64_t projectDataSize;
 
 static uint32_t incompleteSensors[MAX_PROJECT_DEVICES];
 static uint32_t incompleteCount;
+/* Set by RfWriteIntoSensors, cleared by a new project: whether there is a sensor write to report on. */
+static int writingSensors;
 
 /* Read by another thread while RfWriteIntoWCom runs. */
 static atomic_int progress;
@@ -300,6 +302,7 @@ int32_t RfSetProject(uint32_t *pAddr, uint32_t addrListLength, uint8_t *pPsw, in
     memcpy(projectPassword, pPsw, sizeof(projectPassword));
     projectFrequency = freq;
     memcpy(projectName, pProjectName, sizeof(projectName));
+    writingSensors = 0;
     return RF_RESULT_OK;
 }
 
@@ -463,6 +466,7 @@ int32_t RfWriteIntoSensor(uint32_t rfAddr)
 int32_t RfWriteIntoSensors(void)
 {
     incompleteCount = 0;
+    writingSensors = 1;
     for (uint32_t i = 0; i < projectCount; i++)
     {
         if (IsSensor(projectAddresses[i]))
@@ -473,9 +477,13 @@ int32_t RfWriteIntoSensors(void)
     return RF_RESULT_OK;
 }
 
-/* Each call completes one more sensor, then reports those still incomplete. */
+/* Each call completes one more sensor, then reports those still incomplete; an error with no write. */
 int32_t RfIsWriteSensorsComplete(uint32_t *pAddr, uint32_t addrListLength, uint32_t *pAddrIncompleteCnt)
 {
+    if (!writingSensors)
+    {
+        return RF_RESULT_ERROR;
+    }
     if (incompleteCount > 0)
     {
         incompleteCount--;

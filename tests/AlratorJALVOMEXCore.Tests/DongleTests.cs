@@ -158,9 +158,13 @@ namespace Alrator.JALVOMEX.Core.Tests
             var sensors = new List<uint> { W100Office, WRuLab, WRuServerRoom };
             manager.SetProject(Project("Sensors", sensors.Prepend(Gateway1).ToArray()));
 
+            // With no write under way the dongle answers an error, and no sensor counts as written.
+            IDictionary<uint, bool> status;
+            Assert.False(manager.GetWritingIntoSensorsStatus(sensors, out status).Data);
+            Assert.DoesNotContain(true, status.Values);
+
             Assert.True(manager.WriteProjectToAllDevices().Data);
             var written = new List<int>();
-            IDictionary<uint, bool> status;
             do
             {
                 Assert.True(manager.GetWritingIntoSensorsStatus(sensors, out status).Success);
@@ -205,19 +209,24 @@ namespace Alrator.JALVOMEX.Core.Tests
         public async Task WriteAsyncChangesDeviceRegisters()
         {
             var manager = await TestDongle.ConnectAsync();
-            var registers = new[] { W_100_Modbus.Name, W_100_Modbus.CorrectionTemperature };
+            // RfFrequency's word comes right after RfKey's eight.
+            var registers = new[] { W_100_Modbus.Name, W_100_Modbus.CorrectionTemperature, W_100_Modbus.RfKey, W_100_Modbus.RfFrequency };
             await manager.ReadAsync(W100Storage, registers);
 
             var response = await manager.WriteAsync(W100Storage, new Dictionary<ModbusRegister, ModbusRegisterData>
             {
                 { W_100_Modbus.Name, W_100_Modbus.Name.CreateRegisterData("Cellar") },
-                { W_100_Modbus.CorrectionTemperature, W_100_Modbus.CorrectionTemperature.CreateRegisterData("1.25") }
+                { W_100_Modbus.CorrectionTemperature, W_100_Modbus.CorrectionTemperature.CreateRegisterData("1.25") },
+                { W_100_Modbus.RfKey, W_100_Modbus.RfKey.CreateRegisterData("secret") },
+                { W_100_Modbus.RfFrequency, W_100_Modbus.RfFrequency.CreateRegisterData("3") }
             });
 
             Assert.True(response.Data);
             var values = (await manager.ReadAsync(W100Storage, registers)).Data;
             Assert.Equal("Cellar", values[W_100_Modbus.Name].StringData);
             Assert.Equal(1.25, values[W_100_Modbus.CorrectionTemperature].ConvertedData);
+            Assert.Equal("secret", values[W_100_Modbus.RfKey].StringData);
+            Assert.Equal(3, values[W_100_Modbus.RfFrequency].ConvertedData);
         }
 
         [Fact]
@@ -278,6 +287,7 @@ namespace Alrator.JALVOMEX.Core.Tests
             var answer = await new IO(manager.DeviceFactory).WriteAndReadData(definition, new ScanCommand());
 
             Assert.Equal(new ScanCommand().GetData(), answer);
+            Assert.Equal(0, HidDevice.OpenHandles);
         }
 
         [Fact]

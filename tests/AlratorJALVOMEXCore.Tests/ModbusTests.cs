@@ -20,6 +20,10 @@ namespace Alrator.JALVOMEX.Core.Tests
             Assert.Equal(30 << 8, 30d.ConvertToRaw(W_RU_Modbus.MeasurePeriod));
             Assert.Equal(-5 << 8, (-5d).ConvertToSignedRaw(W_RU_Modbus.MeasurePeriod));
             Assert.Equal(0x34, ((double)0x1234).ConvertToRaw(W_100_Modbus.RfFrequency));
+
+            // Bits are set and cleared in the whole word.
+            Assert.Equal(0x0104, ((ushort)0x0004).SetBit(true, 8));
+            Assert.Equal(0x0100, ((ushort)0x0104).SetBit(false, 2));
         }
 
         [Fact]
@@ -28,6 +32,10 @@ namespace Alrator.JALVOMEX.Core.Tests
             Assert.True(W_100_Modbus.Name.IsRegisterDataValid("Sixteen chars ok"));
             Assert.False(W_100_Modbus.Name.IsRegisterDataValid("Seventeen chars !"));
             Assert.False(W_100_Modbus.Name.IsRegisterDataValid(""));
+            // Without ASCII packing a character takes a whole register.
+            var unpacked = new ModbusRegister(address: 1, countOfRegisters: 2);
+            Assert.True(unpacked.IsRegisterDataValid("ab"));
+            Assert.False(unpacked.IsRegisterDataValid("abc"));
 
             Assert.True(W_100_Modbus.CorrectionTemperature.IsRegisterDataValid("-20"));
             Assert.False(W_100_Modbus.CorrectionTemperature.IsRegisterDataValid("20.01"));

@@ -39,7 +39,7 @@ namespace Alrator.JALVOMEX.Core.Tests
         }
 
         [Fact]
-        public void ProjectWithoutPasswordOrLegacyFileDoesNotLoad()
+        public void ProjectWithoutPasswordOrFilesDoesNotLoad()
         {
             InitProject("NoPassword", "");
             RfProjectManager.SaveProject();
@@ -49,6 +49,9 @@ namespace Alrator.JALVOMEX.Core.Tests
             InitProject("NoLegacyFile", "secret");
             RfProjectManager.SaveProject();
             File.Delete(RfProjectManager.LegacyProjectFile);
+            Assert.False(RfProjectManager.LoadProject(RfProjectManager.ProjectFile));
+
+            File.Delete(RfProjectManager.ProjectFile);
             Assert.False(RfProjectManager.LoadProject(RfProjectManager.ProjectFile));
         }
     }

@@ -59,14 +59,15 @@ public class ModbusRegister
 	public int? CountOfRegisters { get; }
 
 	/// <summary>
-	/// Multi-register values only check length, two characters per register, so 8 registers accept
-	/// 1 to 16 characters. Single values are range-checked after scaling, not as typed.
+	/// Multi-register values only check length, two ASCII characters per register, so 8 registers
+	/// accept 1 to 16 characters; without ASCII packing a character takes a whole register. Single
+	/// values are range-checked after scaling, not as typed.
 	/// </summary>
 	public bool IsRegisterDataValid(string data)
 	{
 		if (CountOfRegisters != null)
 		{
-			return data.Length > 0 && data.Length <= CountOfRegisters * 2;
+			return data.Length > 0 && data.Length <= CountOfRegisters * (NeedAsciiEncoding == true ? 2 : 1);
 		}
 
 		if (!double.TryParse(data, out var result))

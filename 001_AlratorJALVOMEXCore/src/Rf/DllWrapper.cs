@@ -378,7 +378,12 @@ namespace Alrator.JALVOMEX.Core.Rf
                 Logger.LogRfCall(nameof(RfIsWriteSensorsComplete));
                 int result = RfIsWriteSensorsComplete(pAddresses, requiredAddressCount, &numberOfIncompleteAddresses);
                 Logger.LogRfResult(nameof(RfIsWriteSensorsComplete), result);
-                // The call's result code is only logged, and the method always returns OK.
+                if (result != (int)RfStatus.RF_RESULT_OK)
+                {
+                    incompleteAddresses = null;
+                    return (RfStatus)result;
+                }
+
                 incompleteAddresses = new uint[numberOfIncompleteAddresses];
                 for (int i = 0; i < numberOfIncompleteAddresses; i++)
                 {

@@ -61,9 +61,9 @@ namespace Alrator.JALVOMEX.Core.Utils
             var time = now.ToString("yyyy-MM-dd-HH-mm-ss");
 
             bool isWritten = false;
-            // This retries every 50 ms until the append succeeds, so a file that stays locked
-            // blocks the caller for good.
-            while (!isWritten)
+            // This retries every 50 ms for about a second, then drops the line, so a file that can't
+            // be written doesn't block the caller for good.
+            for (var attempt = 0; !isWritten && attempt < 20; attempt++)
             {
                 try
                 {

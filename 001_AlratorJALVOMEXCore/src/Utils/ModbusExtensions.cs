@@ -33,7 +33,7 @@ namespace Alrator.JALVOMEX.Core.Utils
         /// <summary>
         /// Sets bit in the value with the specific index.
         /// </summary>
-        public static byte SetBit(this ushort data, bool bit, int index)
+        public static ushort SetBit(this ushort data, bool bit, int index)
         {
             int result = data;
             if (bit)
@@ -41,7 +41,7 @@ namespace Alrator.JALVOMEX.Core.Utils
             else
                 result &= ~(1 << index);
 
-            return (byte)result;
+            return (ushort)result;
         }
         /// <summary>
         /// Convert raw register value to the display value

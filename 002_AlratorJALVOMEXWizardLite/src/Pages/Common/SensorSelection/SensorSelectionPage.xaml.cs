@@ -45,6 +45,13 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.SensorSelection
             _timer = new DispatcherTimer();
             _timer.Tick += GetSensors;
             _timer.Interval = new TimeSpan(0, 0, 0, 0, 500);
+
+            // A page that has left the screen polls no more; InitTimer starts it again.
+            IsVisibleChanged += (sender, e) =>
+            {
+                if (!IsVisible)
+                    _timer.Stop();
+            };
         }
 
         #endregion

@@ -17,12 +17,16 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
     public partial class DeviceEditingPage : UserControl
     {
         private IWirelessDevice _device;
+        /// <summary>
+        /// Counts the loads: a polling loop goes on only while its load is the last one.
+        /// </summary>
+        private int _loadNumber;
         private readonly DongleManager _dongle;
         private readonly Action<bool> _onSaveReady;
         private readonly Action<int?, string> _onSetBattery;
         /// <summary>
-        /// Hex ModbusIds of W-100 models that have a humidity sensor. They are matched by substring
-        /// against the id read from the device.
+        /// Hex ModbusIds of W-100 models that have a humidity sensor. The id read from the device is
+        /// matched as a whole, in four uppercase hex digits.
         /// </summary>
         private readonly IList<string> W_100_SensorsWithHumidity = new List<string>
         {
@@ -45,6 +49,13 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
             _dongle = DongleManager.GetInstance();
             _onSaveReady = onSaveReady;
             _onSetBattery = onSetBattery;
+
+            // A page that has left the screen polls no more; the next Load starts again.
+            IsVisibleChanged += (sender, e) =>
+            {
+                if (!IsVisible)
+                    _loadNumber++;
+            };
         }
 
         public void Load(IWirelessDevice device)
@@ -58,7 +69,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
 
             // Only sensors get the blocking overlay while their values load; a gateway stays
             // editable straight away.
-            if (_device.Type != WirelessDeviceType.W_COM)
+            if (_device != null && _device.Type != WirelessDeviceType.W_COM)
             {
                 Overlay.Visibility = Visibility.Visible;
             }
@@ -77,14 +88,14 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
             }
 
             // The name is stored in the project as well as on the device. If the legacy project
-            // cannot be read, the method returns before any register write and before the overlay
-            // is hidden.
+            // cannot be read, the method hides the overlay and returns before any register write.
             if(NameTextBox.Text != _device.Name)
             {
                 var responseLegacy = _dongle.GetLegacyProject();
 
                 if (!responseLegacy.Success)
                 {
+                    Overlay.Visibility = Visibility.Hidden;
                     return;
                 }
 
@@ -199,34 +210,38 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
 
         private void LoadData()
         {
+            // A new load ends the polling of the one before.
+            var loadNumber = ++_loadNumber;
+            var device = _device;
+
             // With no device there is nothing to load, so any request still pending on the dongle
             // is cancelled.
-            if (_device == null)
+            if (device == null)
             {
                 _dongle.TryToCancelRequest();
                 return;
             }
             
             // Polls on a worker thread until one read succeeds, waiting one second between failed
-            // attempts. The loop stops without a success only if _device becomes null, and the
-            // overlay is hidden only after the loop ends.
+            // attempts. The loop stops without a success once another load starts or the page
+            // leaves the screen, and the overlay is hidden only after a success.
             Task.Run(async () =>
             {
                 var success = false;
 
-                while(!success && _device != null)
+                while(!success && loadNumber == _loadNumber)
                 {
-                    if(_device.Type == WirelessDeviceType.W_100)
+                    if(device.Type == WirelessDeviceType.W_100)
                     {
-                        success = await LoadW100(_device.RfAddress);
+                        success = await LoadW100(device.RfAddress);
                     }
-                    else if (_device.Type == WirelessDeviceType.W_COM)
+                    else if (device.Type == WirelessDeviceType.W_COM)
                     {
-                        success = await LoadWCom(_device.RfAddress);
+                        success = await LoadWCom(device.RfAddress);
                     }
-                    else if (_device.Type == WirelessDeviceType.W_RU)
+                    else if (device.Type == WirelessDeviceType.W_RU)
                     {
-                        success = await LoadWRu(_device.RfAddress);
+                        success = await LoadWRu(device.RfAddress);
                     }
 
                     if (!success)
@@ -239,7 +254,8 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
 
                 // The overlay was shown in Load for sensors; it is cleared here once data has
                 // arrived.
-                Dispatcher.Invoke(() => Overlay.Visibility = Visibility.Hidden);
+                if (success)
+                    Dispatcher.Invoke(() => Overlay.Visibility = Visibility.Hidden);
             });
         }
 
@@ -402,11 +418,9 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
             // from the background polling loop.
             Dispatcher.Invoke(() =>
             {
-                // The ModbusId is formatted as uppercase hex without a prefix or padding and then
-                // searched for inside each listed id, so this is a substring test, not an exact
-                // match. An id formatting to "F018" matches "0xF018", but a shorter id that
-                // happens to occur inside a listed string matches as well.
-                var hasHumiditySensor = W_100_SensorsWithHumidity.Any(s => s.Contains(registerValues[W_100_Modbus.ModbusId].RawData.ToString("X")));
+                // The ModbusId is formatted as "0x" and four uppercase hex digits and must equal a
+                // listed id, so 0xF018 matches "0xF018" and no shorter id matches a part of it.
+                var hasHumiditySensor = W_100_SensorsWithHumidity.Contains("0x" + registerValues[W_100_Modbus.ModbusId].RawData.ToString("X4"));
                 CurrentHumidityPanel.Visibility = hasHumiditySensor ? Visibility.Visible : Visibility.Collapsed;
                 PreviewImage.Source = new BitmapImage(GetPreviewUri(_device.Type, hasHumiditySensor));
 
@@ -541,11 +555,10 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.DeviceEditing
 
             Dispatcher.Invoke(() =>
             {
-                // The CO2 panel is shown only when the reported ModbusId occurs as a substring of
-                // one of the listed ids. This uses the same uppercase-hex substring test as the
-                // humidity check.
+                // The CO2 panel is shown only when the reported ModbusId equals one of the listed
+                // ids, matched as in the humidity check.
                 CurrentCo2Panel.Visibility = 
-                    W_RU_SensorsWithCo2.Any(s => s.Contains(registerValues[W_RU_Modbus.ModbusId].RawData.ToString("X"))) 
+                    W_RU_SensorsWithCo2.Contains("0x" + registerValues[W_RU_Modbus.ModbusId].RawData.ToString("X4")) 
                         ? Visibility.Visible 
                         : Visibility.Collapsed;
 

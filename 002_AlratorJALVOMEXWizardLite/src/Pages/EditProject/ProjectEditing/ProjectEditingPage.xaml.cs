@@ -74,10 +74,10 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.ProjectEditing
             {
                 if (child is ListItem listItem)
                 {
-                    // Selection is matched by looking for the address in lowercase hex inside the
-                    // item's details text, not by comparing device objects, so the details text
+                    // Selection is matched by comparing the item's whole details text with the
+                    // address in lowercase hex, not by comparing device objects, so the details text
                     // must keep showing the address in that form.
-                    listItem.Selected = SelectedDevice != null && listItem.DetailsTextBlock.Text.Contains(SelectedDevice.RfAddress.ToString("x"));
+                    listItem.Selected = SelectedDevice != null && listItem.DetailsTextBlock.Text == "0x00" + SelectedDevice.RfAddress.ToString("x");
                 }
             }
 

@@ -27,8 +27,7 @@ public partial class ProjectSelectionPage
 
     public RfProject LoadSelectedProject()
     {
-        // On failure _loadedProject keeps its previous value, so an earlier project can be
-        // returned.
+        // On failure LoadProject clears _loadedProject, so null is returned.
         LoadProject(_selectedProject);
         return _loadedProject;
     }
@@ -62,6 +61,7 @@ public partial class ProjectSelectionPage
     {
         if (RfProjectManager.LoadProject(projectPath) == false)
         {
+            _loadedProject = null;
             OnChangeMessage("File is not valid.");
             return;
         }
