@@ -15,9 +15,9 @@ namespace Alrator.JALVOMEX.Core.Rf
             Logger.LogRfCall(nameof(RfInit));
             RfInit();
             ushort status = 0;
-            ushort lib_version = 0;
+            ushort libVersion = 0;
 
-            uint adress = 0;
+            uint address = 0;
             ushort fwVersion = 0;
             ushort hwVersion = 0;
             ushort deviceID = 0;
@@ -27,8 +27,8 @@ namespace Alrator.JALVOMEX.Core.Rf
             var deviceName = new char[maxDeviceName];
 
             Logger.LogRfCall(nameof(RfGetDllInfo));
-            RfGetDllInfo(&lib_version, &status);
-            Logger.LogRfResult(nameof(RfGetDllInfo), $"version={lib_version} status={status}");
+            RfGetDllInfo(&libVersion, &status);
+            Logger.LogRfResult(nameof(RfGetDllInfo), $"version={libVersion} status={status}");
 
             unsafe
             {
@@ -55,10 +55,10 @@ namespace Alrator.JALVOMEX.Core.Rf
             }
 
             Logger.LogRfCall(nameof(RfGetDongleInfo));
-            result = RfGetDongleInfo(&adress, &fwVersion, &hwVersion, &deviceID, &modbusID);
+            result = RfGetDongleInfo(&address, &fwVersion, &hwVersion, &deviceID, &modbusID);
             Logger.LogRfResult(nameof(RfGetDongleInfo), result);
 
-            Logger.LogRfResult(nameof(RfGetDongleInfo), $" addr={adress} fwVersion={fwVersion} hwVersion={hwVersion} deviceId={deviceID} modbusId={modbusID}");
+            Logger.LogRfResult(nameof(RfGetDongleInfo), $" addr={address} fwVersion={fwVersion} hwVersion={hwVersion} deviceId={deviceID} modbusId={modbusID}");
 
             return RfStatus.RF_RESULT_OK;
         }
@@ -70,19 +70,19 @@ namespace Alrator.JALVOMEX.Core.Rf
         {
             ushort status = 0;
 
-            int result1;
-            const uint maxDeviceName1 = 255;
+            int result;
+            const uint maxDeviceName = 255;
 
 
 
             unsafe
             {
-                var deviceNameRaw = new ushort[maxDeviceName1];
+                var deviceNameRaw = new ushort[maxDeviceName];
                 fixed (ushort* deviceNameRawPtr = deviceNameRaw)
                 {
                     Logger.LogRfCall(nameof(RfGetConnectionStatus));
-                    result1 = RfGetConnectionStatus(&status, deviceNameRawPtr, maxDeviceName1);
-                    Logger.LogRfResult(nameof(RfGetConnectionStatus), result1);
+                    result = RfGetConnectionStatus(&status, deviceNameRawPtr, maxDeviceName);
+                    Logger.LogRfResult(nameof(RfGetConnectionStatus), result);
 
 
                 }
@@ -104,7 +104,7 @@ namespace Alrator.JALVOMEX.Core.Rf
             // told apart from an error.
             if (RfGetDongleInfo(&address, &fwVersion, &hwVersion, &deviceID, &modbusID) != 0)
                 return 0;
-            return (int)fwVersion;
+            return fwVersion;
         }
 
         public unsafe byte[] GetProject()
@@ -446,11 +446,11 @@ namespace Alrator.JALVOMEX.Core.Rf
             if (_isWaiting)
             {
                 Logger.LogRfCall(nameof(RfBreakWaitForResponse));
-                var result1 = RfBreakWaitForResponse();
-                Logger.LogRfResult(nameof(RfBreakWaitForResponse), result1);
+                var result = RfBreakWaitForResponse();
+                Logger.LogRfResult(nameof(RfBreakWaitForResponse), result);
                 // The flag is cleared here as well as by the cancelled call once it returns.
                 _isWaiting = false;
-                return (RfStatus)result1;
+                return (RfStatus)result;
             }
 
             return RfStatus.RF_RESULT_OK;

@@ -41,7 +41,7 @@ namespace Alrator.JALVOMEX.Core.Rf
             var result = Name;
             // Names shorter than 16 characters are padded to 16. Longer ones are not cut, so the
             // columns shift.
-            for (int i = Name.Length; i < 16; i++)
+            for (int i = Name.Length; i < DllExterns.RfReportDataNameSize; i++)
             {
                 result += " ";
             }

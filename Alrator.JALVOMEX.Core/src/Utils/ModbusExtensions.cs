@@ -25,7 +25,7 @@ namespace Alrator.JALVOMEX.Core.Utils
         /// <summary>
         /// Appends LSB to the MSB
         /// </summary>
-        public static ushort AppendLsb(this byte data, byte lsb) => (ushort)((ushort)(data << 8) + lsb);
+        public static ushort AppendLsb(this byte data, byte lsb) => (ushort)((data << 8) + lsb);
         /// <summary>
         /// Gets bit in the value with the specific index.
         /// </summary>
