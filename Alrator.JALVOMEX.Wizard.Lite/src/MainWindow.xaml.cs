@@ -12,9 +12,6 @@ namespace Alrator.JALVOMEX.Wizard.Lite
         {
             InitializeComponent();
 
-            var currentCulture = System.Globalization.CultureInfo.CurrentUICulture;
-            _ = currentCulture;
-
             // Subscribe before the first GoTo so a dongle found during startup is not missed.
             DongleService.GetService().DongleStateChanged += DongleStateChanged;
             Navigator.UpdateLayout = OnUpdateLayout;

@@ -34,7 +34,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.SensorSelection
 
         #region Constructors
 
-        public SensorSelectionPage(Action<bool> onReady) : base()
+        public SensorSelectionPage(Action<bool> onReady)
         {
             InitializeComponent();
 
@@ -123,7 +123,7 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.SensorSelection
                 }
                 else
                 {
-                    var performance = new ListItem(device)
+                    var item = new ListItem(device)
                     {
                         Selected = SelectedDevices.Any(d => d.RfAddress == device.RfAddress),
                         Disabled = DisabledDevices?.Any(d => d.RfAddress == device.RfAddress) ?? false,
@@ -145,11 +145,11 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.Common.SensorSelection
 
                     // A name saved in the project overrides the name reported by the dongle.
                     if (RfProjectManager.Project.Devices.ContainsKey(device.RfAddress))
-                        performance.ChangeName(RfProjectManager.Project.Devices[device.RfAddress]);
+                        item.ChangeName(RfProjectManager.Project.Devices[device.RfAddress]);
 
-                    DeviceList.Children.Add(performance);
+                    DeviceList.Children.Add(item);
 
-                    _knownDevices.Add(device.RfAddress, performance);
+                    _knownDevices.Add(device.RfAddress, item);
                 }
             }
         }

@@ -34,9 +34,9 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.EditProject.ProjectEditing
         {
             DeviceList.Children.Clear();
 
-            foreach (var item in rfProject.Devices.ToWirelessDevices())
+            foreach (var device in rfProject.Devices.ToWirelessDevices())
             {
-                DeviceList.Children.Add(CreateListItem(item));
+                DeviceList.Children.Add(CreateListItem(device));
             }
 
             // Update the sensor and submitter list in case one is deleted in the WorldDrive while it is running

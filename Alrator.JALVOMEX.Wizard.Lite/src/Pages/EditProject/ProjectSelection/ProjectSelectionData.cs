@@ -13,10 +13,10 @@ public class ProjectSelectionData : CommonLayoutData
     {
         // The page is captured by the button and callback lambdas below, so they all act on this
         // one instance.
-        var projectCreation = new ProjectSelectionPage();
+        var displayedPage = new ProjectSelectionPage();
             
         Title = "Project Selection";
-        Content = projectCreation;
+        Content = displayedPage;
         ActionButtons = new List<Button>
         {
             new()
@@ -28,7 +28,7 @@ public class ProjectSelectionData : CommonLayoutData
                 {
                     // Null means the file failed to load; the page has already shown the error, so
                     // the wizard stays here.
-                    var project = projectCreation.LoadSelectedProject();
+                    var project = displayedPage.LoadSelectedProject();
                     if (project == null)
                     {
                         return;
@@ -42,7 +42,7 @@ public class ProjectSelectionData : CommonLayoutData
                 Label = "Load project file",
                 OnClick = () =>
                 {
-                    var project = projectCreation.LoadNewProject();
+                    var project = displayedPage.LoadNewProject();
                     if (project == null)
                     {
                         return;
@@ -53,7 +53,7 @@ public class ProjectSelectionData : CommonLayoutData
         };
 
         // A null message clears the red text after a successful load.
-        projectCreation.OnChangeMessage = (message) =>
+        displayedPage.OnChangeMessage = (message) =>
         {
             CustomBottomContent = new TextBlock
             {
@@ -65,7 +65,7 @@ public class ProjectSelectionData : CommonLayoutData
             onUpdateData(this);
         };
 
-        projectCreation.OnSelectProject = (project) =>
+        displayedPage.OnSelectProject = (project) =>
         {
             // The open button is enabled only while a recent project is selected; clicking it
             // again clears the selection.

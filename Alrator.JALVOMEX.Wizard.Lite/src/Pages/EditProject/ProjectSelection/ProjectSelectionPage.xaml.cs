@@ -77,12 +77,12 @@ public partial class ProjectSelectionPage
 
     private void LoadRecentlyProjects()
     {
-        foreach (var (name, filePath) in AppData.GetInstance().GetRecentlyFiles())
+        foreach (var (filePath, name) in AppData.GetInstance().GetRecentlyFiles())
         {
-            ProjectList.Children.Add(new ListItem(filePath, name)
+            ProjectList.Children.Add(new ListItem(name, filePath)
             {
                 Selectable = true,
-                OnClick = () => OnProjectClick(name)
+                OnClick = () => OnProjectClick(filePath)
             });
         }
     }

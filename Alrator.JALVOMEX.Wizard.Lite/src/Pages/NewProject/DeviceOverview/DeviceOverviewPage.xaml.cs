@@ -31,13 +31,13 @@ namespace Alrator.JALVOMEX.Wizard.Lite.Pages.NewProject.DeviceOverview
         {
             foreach (var child in DeviceList.Children)
             {
-                var device = child as ListItem;
-                if (device != null)
+                var item = child as ListItem;
+                if (item != null)
                 {
                     // The RF address is the key, so a device already in the project gets its name
                     // overwritten and two items with the same address leave the later name.
                     // Children that are not ListItem are skipped.
-                    RfProjectManager.Project.Devices[device.Device.RfAddress] = device.Device.Name;
+                    RfProjectManager.Project.Devices[item.Device.RfAddress] = item.Device.Name;
                 }
             }
         }
